@@ -10,7 +10,7 @@ using System.Web.Script.Serialization;
 using System.Windows.Forms;
 
 internal sealed class ScreenHelp : Form {
-    private const string SiteUrl = "https://share-room.example";
+    private static readonly string SiteUrl = Environment.GetEnvironmentVariable("SCREENHELP_SITE_URL") ?? "https://share-room.example";
     private static readonly Color Ink = Color.FromArgb(18, 47, 67);
     private readonly FlowLayoutPanel content = new FlowLayoutPanel();
 
