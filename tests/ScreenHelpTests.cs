@@ -58,6 +58,16 @@ public sealed class ScreenHelpTests {
         });
     }
 
+    [Fact]
+    public void QuickAssistWithoutAHandlerShowsTheInstallMessage() {
+        UiThread.Run(delegate {
+            using (ScreenHelp window = Open()) {
+                Button quickAssist = Button(window, "Open Microsoft Quick Assist");
+                Assert.Equal(1, CloseMessageBoxes(quickAssist.PerformClick, () => true));
+            }
+        });
+    }
+
     private static ScreenHelp Open() {
         var window = (ScreenHelp)Activator.CreateInstance(typeof(ScreenHelp), true);
         window.Show();
