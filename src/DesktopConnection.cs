@@ -11,7 +11,7 @@ internal sealed class DesktopConnection : Form {
  readonly Timer timer=new Timer{Interval=500};bool pending;
  public DesktopConnection(){Text="Remote desktop · ScreenHelp by Briratra";ClientSize=new System.Drawing.Size(1050,740);MinimumSize=new System.Drawing.Size(720,480);
   var top=new FlowLayoutPanel{Dock=DockStyle.Top,Height=48,Padding=new Padding(6)};top.Controls.Add(new Label{Text="Computer",AutoSize=true,Padding=new Padding(0,5,4,0)});size.Items.AddRange(new object[]{"Fit window","1280 × 720","1920 × 1080"});size.SelectedIndex=0;top.Controls.Add(address);top.Controls.Add(size);top.Controls.Add(clipboard);top.Controls.Add(connect);top.Controls.Add(disconnect);
-  ((System.ComponentModel.ISupportInitialize)view).BeginInit();view.Dock=DockStyle.Fill;Controls.Add(view);Controls.Add(top);Controls.Add(status);((System.ComponentModel.ISupportInitialize)view).EndInit();
+  view.BeginInit();view.Dock=DockStyle.Fill;Controls.Add(view);Controls.Add(top);Controls.Add(status);view.EndInit();
   connect.Click+=(s,e)=>ConnectHost();disconnect.Click+=(s,e)=>DisconnectHost();timer.Tick+=(s,e)=>RefreshConnection();FormClosed+=(s,e)=>timer.Dispose();FormClosing+=(s,e)=>DisconnectHost();AcceptButton=connect;
  }
  /// <summary>
